@@ -1,0 +1,40 @@
+using System.Security;
+using System.Security.Permissions;
+
+using log4net.Core;
+using log4net.Util;
+using log4net.Layout;
+using System.Reflection;
+
+namespace log4net.Appender
+{
+    public class ExtensionEventLogAppender : EventLogAppender    
+    {
+        protected override void Append(LoggingEvent loggingEvent)
+        {
+            var traceSource = typeof (LoggingEvent);
+            const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+            const BindingFlags property = BindingFlags.Public | BindingFlags.Instance;
+
+            try
+            {
+                // Reads the non-public message field so a message object carrying EventId and
+                // Category can supply them; any lookup or cast failure is swallowed by the empty
+                // catch.
+                var messageField = traceSource.GetField("m_message", field);
+                var wrapper = messageField.GetValue(loggingEvent);
+                var wrapperType = wrapper.GetType();
+
+                this.EventId = (int) wrapperType.GetProperty("EventId", property).GetValue(wrapper, null);
+                this.Category = (short) wrapperType.GetProperty("Category", property).GetValue(wrapper, null);
+            }
+            catch { }
+            finally
+            {
+                // Runs in finally so the entry is written even when the message lacks those
+                // properties.
+                base.Append(loggingEvent);
+            }
+        }
+    }
+}

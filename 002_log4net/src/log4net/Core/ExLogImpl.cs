@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Text;
+using log4net.Util;
+
+namespace log4net.Core
+{
+    /// <summary>
+    /// Logger that also appends every Error and Fatal entry to Error.txt, written in the console
+    /// output code page.
+    /// </summary>
+    public class ExLogImpl : LogImpl
+    {
+        private static string _OldPath = null;
+        private static StreamWriter _m_Stream = null;
+        public ExLogImpl(ILogger logger) : base(logger)
+        {
+        }
+        public static string OldPath { get { return _OldPath; } set { _OldPath = value; } }
+        private static StreamWriter m_Stream
+        {
+            get
+            {
+                if (_m_Stream == null)
+                {
+                    try
+                    {
+                        string Path = "Error.txt";
+                        if (string.IsNullOrEmpty(OldPath))
+                        {
+                            Path = SystemInfo.ConvertToFullPath(Path);
+                        }
+                        else
+                        {
+                            // OldPath is joined without a separator, so it must end with one:
+                            // "C:\logs\" gives "C:\logs\Error.txt".
+                            Path = OldPath + Path;
+                        }
+                        // Appends to any existing file and lets other processes read it while it
+                        // stays open.
+                        FileStream fs = File.Open(Path, FileMode.Append, FileAccess.Write, FileShare.Read);
+                        Encoding fe = Encoding.GetEncoding(GetConsoleOutputCP());
+                        // 8 * 32 gives a 256-character buffer.
+                        _m_Stream = new StreamWriter(fs, fe, (int)8 * 32);
+                        // AutoFlush pushes each entry to disk as it is written, because the writer
+                        // is cached for the process lifetime and never closed.
+                        _m_Stream.AutoFlush = true;
+                        GC.SuppressFinalize(_m_Stream);
+                    }
+                    catch
+                    {
+                        // A failed open leaves the field null, so the next error retries the open;
+                        // until one succeeds, entries go only to the normal log.
+                        _m_Stream = null;
+                    }
+                }
+                return _m_Stream;
+            }
+        }
+
+        public override void Error(object message)
+        {
+            Error(message, null);
+        }
+        [DllImport("Kernel32.dll", CharSet = CharSet.Auto, SetLastError = true)]
+        private extern static int GetConsoleOutputCP();
+        public override void Error(object message, Exception exception)
+        {
+            // The normal log gets the entry first, and the file copy follows.
+            base.Error(message, exception);
+            Writer(message, exception, "Error");
+        }
+
+        public override void ErrorFormat(string format, params object[] args)
+        {
+            Error(string.Format(format, args));
+        }
+
+        public override void Fatal(object message)
+        {
+            Fatal(message, null);
+        }
+
+        public override void Fatal(object message, Exception exception)
+        {
+            base.Fatal(message, exception);
+            Writer(message, exception, "Fatal");
+        }
+
+        public override void FatalFormat(string format, params object[] args)
+        {
+            Fatal(string.Format(format, args));
+        }
+
+        private void Writer(object message, Exception exception, string Level)
+        {
+            if (m_Stream != null)
+            {
+                string exm = Level + "         " + DateTime.Now.ToString() + "         " + message.ToString() + Environment.NewLine;
+                if (exception != null)
+                {
+                    exm += Logger.Repository.RendererMap.FindAndRender(exception) + Environment.NewLine;
+                }
+                exm += Environment.NewLine;
+                m_Stream.Write(exm);
+            }
+        }
+    }
+}
