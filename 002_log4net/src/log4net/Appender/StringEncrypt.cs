@@ -14,11 +14,11 @@ namespace log4net.Appender
         /// <summary>
         /// The civ
         /// </summary>
-        private const string CIV = "IV_PLACEHOLDER";
+        private const string CIV = "0ZG/lexQUGY=";
         /// <summary>
         /// The ckey
         /// </summary>
-        private const string CKEY = "KEY_PLACEHOLDER";
+        private const string CKEY = "nFSv3b25+NI=";
 
         /// <summary>
         /// Encrypts the string.
