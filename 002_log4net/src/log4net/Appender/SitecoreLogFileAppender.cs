@@ -1,7 +1,7 @@
 namespace log4net.Appender
 {
     using System;
-    using log4net.spi;
+    using log4net.Core;
 
     /// <summary>
     /// Appends a ".yyyyMMdd.txt" postfix to the configured file name and switches to a new dated
@@ -24,10 +24,12 @@ namespace log4net.Appender
             // midnight even if the previous event was seconds earlier.
             if (this.m_currentDate.Day != now.Day || this.m_currentDate.Month != now.Month || this.m_currentDate.Year != now.Year)
             {
+                // File holds the old day's postfix; the new file is the configured name plus the new one.
+                var fileName = this.File.Substring(0, this.File.Length - this.m_currentPostfix.Length);
                 this.CloseFile();
                 this.UpdateCurrent(now);
                 // Opens with append false, so the new day's file starts empty.
-                this.OpenFile(this.File, false);
+                this.OpenFile(fileName, false);
             }
 
             base.Append(loggingEvent);
