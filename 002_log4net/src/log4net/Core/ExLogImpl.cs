@@ -77,6 +77,26 @@ namespace log4net.Core
             Error(string.Format(format, args));
         }
 
+        public override void ErrorFormat(string format, object arg0)
+        {
+            Error(string.Format(format, arg0));
+        }
+
+        public override void ErrorFormat(string format, object arg0, object arg1)
+        {
+            Error(string.Format(format, arg0, arg1));
+        }
+
+        public override void ErrorFormat(string format, object arg0, object arg1, object arg2)
+        {
+            Error(string.Format(format, arg0, arg1, arg2));
+        }
+
+        public override void ErrorFormat(IFormatProvider provider, string format, params object[] args)
+        {
+            Error(string.Format(provider, format, args));
+        }
+
         public override void Fatal(object message)
         {
             Fatal(message, null);
@@ -91,6 +111,26 @@ namespace log4net.Core
         public override void FatalFormat(string format, params object[] args)
         {
             Fatal(string.Format(format, args));
+        }
+
+        public override void FatalFormat(string format, object arg0)
+        {
+            Fatal(string.Format(format, arg0));
+        }
+
+        public override void FatalFormat(string format, object arg0, object arg1)
+        {
+            Fatal(string.Format(format, arg0, arg1));
+        }
+
+        public override void FatalFormat(string format, object arg0, object arg1, object arg2)
+        {
+            Fatal(string.Format(format, arg0, arg1, arg2));
+        }
+
+        public override void FatalFormat(IFormatProvider provider, string format, params object[] args)
+        {
+            Fatal(string.Format(provider, format, args));
         }
 
         private void Writer(object message, Exception exception, string Level)
