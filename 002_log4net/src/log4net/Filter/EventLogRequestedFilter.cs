@@ -1,5 +1,5 @@
 using System;
-using log4net.spi;
+using log4net.Core;
 
 namespace log4net.Filter
 {
@@ -54,18 +54,18 @@ namespace log4net.Filter
 			if (bWriteToEventLog) 
 			{
 				// ACCEPT logs the event at once, without consulting filters later in the chain.
-				return FilterDecision.ACCEPT;
+				return FilterDecision.Accept;
 			}
 
 			// if DenyNonRequest is true and no write was requested, deny it.
 			if (m_denyNonRequest)
 			{
 				// DENY drops the event before any later filter sees it.
-				return FilterDecision.DENY;
+				return FilterDecision.Deny;
 			}
 
 			// DenyNonRequest was false, so leave the decision to the other filters.
-			return FilterDecision.NEUTRAL;
+			return FilterDecision.Neutral;
 		}
 
 		/// <summary>

@@ -1,6 +1,6 @@
 using System;
 
-using log4net.spi;
+using log4net.Core;
 using log4net.ObjectRenderer;
 
 namespace log4net.Layout

@@ -21,5 +21,12 @@ namespace log4net.ObjectRenderer
 			// Bytes above 127 are not ASCII and decode as '?'.
 			return System.Text.Encoding.ASCII.GetString(bytes, 0, bytes.Length);
 		}
+
+		///<summary>
+		///Render the array argument into the writer
+		///</summary>
+		public void RenderObject(RendererMap rendererMap, object obj, System.IO.TextWriter writer) {
+			writer.Write(DoRender(rendererMap, obj));
+		}
 	}
 }
