@@ -25,7 +25,5 @@ class Program
         }
         Console.WriteLine("Logged to " + file + ":");
         Console.Write(text);
-        // The writer thread never ends, so the program ends here.
-        Environment.Exit(0);
     }
 }

@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
 using log4net;
@@ -80,6 +81,9 @@ public class LoggerTests
         var dir = Setup.TempDir() + Path.DirectorySeparatorChar;
         ExLogImpl.OldPath = dir;
         var log = new ExLogImpl(Setup.Logger(new MemoryAppender()).Logger);
+        // The first errors come from many threads at once, and one has no message.
+        System.Threading.Tasks.Parallel.For(0, 100, i => log.Error("shot " + i));
+        log.Error(null, new ArgumentException("no message"));
         log.Error("lost puck", new InvalidOperationException("boom"));
         log.Info("calm");
         log.Fatal("rink flooded");
@@ -87,7 +91,9 @@ public class LoggerTests
         log.FatalFormat("{0} goalies hurt", 2);
 
         var text = Setup.Read(dir + "Error.txt");
-        Assert.Matches("^Error .* lost puck\\s+System.InvalidOperationException: boom", text);
+        Assert.Equal(100, Regex.Matches(text, "^Error .* shot \\d+\r?$", RegexOptions.Multiline).Count);
+        Assert.Matches("Error .*\\s+System.ArgumentException: no message", text);
+        Assert.Matches("Error .* lost puck\\s+System.InvalidOperationException: boom", text);
         Assert.Matches("Fatal .* rink flooded", text);
         Assert.Matches("Error .* lost 3 pucks", text);
         Assert.Matches("Fatal .* 2 goalies hurt", text);
@@ -105,9 +111,23 @@ public class LoggerTests
     }
 }
 
+// Counts the events that the writer thread hands on, and remembers whether that thread is a background one.
+public class WriterAppender : MemoryAppender
+{
+    public static int Count;
+    public static bool Background;
+
+    protected override void Append(LoggingEvent loggingEvent)
+    {
+        Background = Thread.CurrentThread.IsBackground;
+        base.Append(loggingEvent);
+        Interlocked.Increment(ref Count);
+    }
+}
+
 public class ActionLoggerTests
 {
-    const string Config = "<log4net><appender name='memory' type='log4net.Appender.MemoryAppender' />"
+    const string Config = "<log4net><appender name='memory' type='WriterAppender, Tests' />"
         + "<root><level value='INFO' /><appender-ref ref='memory' /></root></log4net>";
 
     static string ConfigFolder()
@@ -126,6 +146,21 @@ public class ActionLoggerTests
         return Setup.Messages(memory);
     }
 
+    // Logs each message as soon as the last one is written, while the writer is between its last queue check and its reset;
+    // the writer must be a background thread, so that the program can end.
+    static void WritesEachInTurnOnABackgroundThread(Action<string> info)
+    {
+        for (int i = 0; i < 1000; i++)
+        {
+            int count = WriterAppender.Count;
+            info("turn " + i);
+            var watch = Stopwatch.StartNew();
+            while (Volatile.Read(ref WriterAppender.Count) == count)
+                Assert.True(watch.ElapsedMilliseconds < 5000, "turn " + i + " was not written");
+        }
+        Assert.True(WriterAppender.Background);
+    }
+
     [Fact]
     public void ActionLoggerWritesQueuedMessagesInOrderAfterRegister()
     {
@@ -141,6 +176,7 @@ public class ActionLoggerTests
         ActionLogger.Warning("last");
 
         Assert.Equal(new[] { "3 goals in 1917", "offside", "last" }, Written(3));
+        WritesEachInTurnOnABackgroundThread(message => ActionLogger.Info(message));
     }
 
     [Fact]
@@ -152,6 +188,7 @@ public class ActionLoggerTests
         Log4Net.ActionLogger.Fatal("last");
 
         Assert.Equal(new[] { "40 saves", "last" }, Written(2));
+        WritesEachInTurnOnABackgroundThread(message => Log4Net.ActionLogger.Info(message));
     }
 }
 
@@ -259,7 +296,7 @@ public class AppenderTests
         var penalty = entries.Single(e => e.Message == "tripping " + run);
         Assert.Equal(42, penalty.InstanceId);
         Assert.Equal(7, penalty.CategoryNumber);
-        Assert.Single(entries, e => e.Message == "plain " + run);
+        Assert.Equal(0, entries.Single(e => e.Message == "plain " + run).InstanceId);
     }
 
     [Fact]
@@ -280,7 +317,7 @@ public class LayoutAndFilterTests
         var layout = new HandlesExceptionPatternLayout { ConversionPattern = "%message%newline%exception" };
         layout.ActivateOptions();
         Setup.Logger(Setup.Activated(new TextWriterAppender { Writer = writer, Layout = layout })).Error("fell", new InvalidOperationException("boom"));
-        Assert.Single(System.Text.RegularExpressions.Regex.Matches(writer.ToString(), "boom").Cast<object>());
+        Assert.Single(Regex.Matches(writer.ToString(), "boom").Cast<object>());
     }
 
     [Fact]

@@ -13,7 +13,8 @@ namespace log4net
     public class ActionLogger
     {
         /// <summary>
-        /// Guards the queue only; the worker's Count check and the event calls run outside it.
+        /// Guards the queue and the creation of Instance; the worker resets the event under it, and
+        /// only when the queue is empty.
         /// </summary>
         private static object m_Lock = new object();
         private readonly Queue<ActionLogMessage> _que;
@@ -30,13 +31,14 @@ namespace log4net
         {
             get
             {
-                // This lazy creation is not locked, so two threads arriving first at once can each
-                // build an instance.
-                if (_actionLogger == null)
+                lock (m_Lock)
                 {
-                    _actionLogger = new ActionLogger();
+                    if (_actionLogger == null)
+                    {
+                        _actionLogger = new ActionLogger();
+                    }
+                    return _actionLogger;
                 }
-                return _actionLogger;
             }
         }
       
@@ -70,9 +72,9 @@ namespace log4net
                 log4net.Config.XmlConfigurator.Configure(fi);
             }
 
-            // A foreground thread whose loop never ends, so it keeps the process alive after Main
-            // returns.
-            Thread t = new Thread(WriteLog) { IsBackground = false };
+            // A background thread whose loop never ends, so it does not keep the process alive
+            // after Main returns.
+            Thread t = new Thread(WriteLog) { IsBackground = true };
             t.Start();
 
         }
@@ -120,9 +122,13 @@ namespace log4net
                             break;
                     }
                 }
-                // A message queued between the last Count check and this Reset stays queued until
-                // the next Set.
-                _mre.Reset();
+                // Reset only while the queue is empty, so a message queued after the last Count check
+                // keeps the event set.
+                lock (m_Lock)
+                {
+                    if (_que.Count == 0)
+                        _mre.Reset();
+                }
                 Thread.Sleep(1);
             }
         }

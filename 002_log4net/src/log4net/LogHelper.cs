@@ -29,11 +29,14 @@ namespace Log4Net
         {
             get
             {
-                if (_actionLogger == null)
+                lock (m_Lock)
                 {
-                    _actionLogger = new ActionLogger();
+                    if (_actionLogger == null)
+                    {
+                        _actionLogger = new ActionLogger();
+                    }
+                    return _actionLogger;
                 }
-                return _actionLogger;
 
             }
         }
@@ -57,9 +60,9 @@ namespace Log4Net
             // Each call starts another writer thread, so Register should run once, after
             // configuration is loaded.
             var thread = new System.Threading.Thread(new System.Threading.ThreadStart(WriteLog));
-            // A foreground thread keeps the process alive, and the loop below never exits, so the
-            // process keeps running until it is killed.
-            thread.IsBackground = false;
+            // The loop below never exits, so a background thread lets the process end when the
+            // application does.
+            thread.IsBackground = true;
             thread.Start();
         }
 
@@ -113,8 +116,13 @@ namespace Log4Net
                     }
                 }
 
-                // Reset after draining so the next wait blocks until a new message is enqueued.
-                _mre.Reset();
+                // Reset after draining so the next wait blocks until a new message is enqueued; under
+                // the lock and only while the queue is empty, so a message just enqueued keeps its Set.
+                lock (m_Lock)
+                {
+                    if (_que.Count == 0)
+                        _mre.Reset();
+                }
                 System.Threading.Thread.Sleep(1);
             }
         }

@@ -15,6 +15,9 @@ namespace log4net.Appender
             var traceSource = typeof (LoggingEvent);
             const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
             const BindingFlags property = BindingFlags.Public | BindingFlags.Instance;
+            // The configured values, put back after this entry so the next one starts from them.
+            int eventId = this.EventId;
+            short category = this.Category;
 
             try
             {
@@ -34,6 +37,8 @@ namespace log4net.Appender
                 // Runs in finally so the entry is written even when the message lacks those
                 // properties.
                 base.Append(loggingEvent);
+                this.EventId = eventId;
+                this.Category = category;
             }
         }
     }

@@ -14,6 +14,8 @@ namespace log4net.Core
     {
         private static string _OldPath = null;
         private static StreamWriter _m_Stream = null;
+        // Guards the opening of Error.txt and each write to it, as errors may come from any thread.
+        private static readonly object m_Lock = new object();
         public ExLogImpl(ILogger logger) : base(logger)
         {
         }
@@ -135,15 +137,18 @@ namespace log4net.Core
 
         private void Writer(object message, Exception exception, string Level)
         {
-            if (m_Stream != null)
+            lock (m_Lock)
             {
-                string exm = Level + "         " + DateTime.Now.ToString() + "         " + message.ToString() + Environment.NewLine;
-                if (exception != null)
+                if (m_Stream != null)
                 {
-                    exm += Logger.Repository.RendererMap.FindAndRender(exception) + Environment.NewLine;
+                    string exm = Level + "         " + DateTime.Now.ToString() + "         " + message?.ToString() + Environment.NewLine;
+                    if (exception != null)
+                    {
+                        exm += Logger.Repository.RendererMap.FindAndRender(exception) + Environment.NewLine;
+                    }
+                    exm += Environment.NewLine;
+                    m_Stream.Write(exm);
                 }
-                exm += Environment.NewLine;
-                m_Stream.Write(exm);
             }
         }
     }
