@@ -1,5 +1,4 @@
-// Stand-in for the hLog library's ILogManager interface, which no registry serves.
-// hLog is an alias of log4net (see 002_log4net/Log4NetExtensions.csproj), so hLog.ILog is log4net's ILog.
+// Stand-in for the ILogManager interface that InstanceLogManager implements: log4net has none, and no registry serves it.
 using System;
 using System.Reflection;
 

@@ -4,21 +4,19 @@ using System.Reflection;
 namespace log4net
 {
 	/// <summary>
-	/// Exposes the LogManager lookups through hLog.ILogManager so callers depend only on the hLog
+	/// Exposes the LogManager lookups through ILogManager so callers depend only on that
 	/// interface. Each method forwards its arguments unchanged, so null or unknown names behave
 	/// exactly as in LogManager.
 	/// </summary>
 	public class InstanceLogManager :
-		hLog.ILogManager
+		ILogManager
 	{
 		#region ILogManager Members
 
 		#region GetLogger(string pName)
 
-		public hLog.ILog GetLogger(string pName)
+		public ILog GetLogger(string pName)
 		{
-			// The return is typed hLog.ILog, so whatever LogManager.GetLogger returns here must
-			// convert to that interface.
 			return LogManager.GetLogger( pName );
 		}
 
@@ -26,7 +24,7 @@ namespace log4net
 
 		#region GetLogger(Type pType)
 
-		public hLog.ILog GetLogger(Type pType)
+		public ILog GetLogger(Type pType)
 		{
 			return LogManager.GetLogger( pType );
 		}
@@ -35,7 +33,7 @@ namespace log4net
 
 		#region GetLogger(string pRepositoryName, string pLoggerName)
 
-		public hLog.ILog GetLogger(string pRepositoryName, string pLoggerName)
+		public ILog GetLogger(string pRepositoryName, string pLoggerName)
 		{
 			return LogManager.GetLogger(pRepositoryName, pLoggerName);
 		}
@@ -44,7 +42,7 @@ namespace log4net
 
 		#region GetLogger(string pRepositoryName, Type pType)
 		
-		public hLog.ILog GetLogger(string pRepositoryName, Type pType)
+		public ILog GetLogger(string pRepositoryName, Type pType)
 		{
 			return LogManager.GetLogger( pRepositoryName, pType );
 		}
@@ -53,7 +51,7 @@ namespace log4net
 
 		#region GetLogger(Assembly pRepositoryAssembly, string pLoggerName)
 
-		public hLog.ILog GetLogger(Assembly pRepositoryAssembly, string pLoggerName)
+		public ILog GetLogger(Assembly pRepositoryAssembly, string pLoggerName)
 		{
 			return LogManager.GetLogger( pRepositoryAssembly, pLoggerName );
 		}
@@ -65,7 +63,7 @@ namespace log4net
 		/// <summary>
 		/// Same lookup as the string overload, keyed by the type instead of a logger name.
 		/// </summary>
-		public hLog.ILog GetLogger(Assembly pRepositoryAseembly, Type pLoggerType)
+		public ILog GetLogger(Assembly pRepositoryAseembly, Type pLoggerType)
 		{
 			return LogManager.GetLogger( pRepositoryAseembly, pLoggerType );
 		}
