@@ -12,9 +12,9 @@ namespace log4net.Appender
     {
         protected override void Append(LoggingEvent loggingEvent)
         {
-            var traceSource = typeof (LoggingEvent);
-            const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
-            const BindingFlags property = BindingFlags.Public | BindingFlags.Instance;
+            var loggingEventType = typeof (LoggingEvent);
+            const BindingFlags fieldFlags = BindingFlags.NonPublic | BindingFlags.Instance;
+            const BindingFlags propertyFlags = BindingFlags.Public | BindingFlags.Instance;
             // The configured values, put back after this entry so the next one starts from them.
             int eventId = this.EventId;
             short category = this.Category;
@@ -24,12 +24,12 @@ namespace log4net.Appender
                 // Reads the non-public message field so a message object carrying EventId and
                 // Category can supply them; any lookup or cast failure is swallowed by the empty
                 // catch.
-                var messageField = traceSource.GetField("m_message", field);
+                var messageField = loggingEventType.GetField("m_message", fieldFlags);
                 var wrapper = messageField.GetValue(loggingEvent);
                 var wrapperType = wrapper.GetType();
 
-                this.EventId = (int) wrapperType.GetProperty("EventId", property).GetValue(wrapper, null);
-                this.Category = (short) wrapperType.GetProperty("Category", property).GetValue(wrapper, null);
+                this.EventId = (int) wrapperType.GetProperty("EventId", propertyFlags).GetValue(wrapper, null);
+                this.Category = (short) wrapperType.GetProperty("Category", propertyFlags).GetValue(wrapper, null);
             }
             catch { }
             finally
