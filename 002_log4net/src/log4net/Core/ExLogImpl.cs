@@ -13,51 +13,51 @@ namespace log4net.Core
     public class ExLogImpl : LogImpl
     {
         private static string _OldPath = null;
-        private static StreamWriter _m_Stream = null;
+        private static StreamWriter m_ErrorStream = null;
         // Guards the opening of Error.txt and each write to it, as errors may come from any thread.
         private static readonly object m_Lock = new object();
         public ExLogImpl(ILogger logger) : base(logger)
         {
         }
         public static string OldPath { get { return _OldPath; } set { _OldPath = value; } }
-        private static StreamWriter m_Stream
+        private static StreamWriter ErrorStream
         {
             get
             {
-                if (_m_Stream == null)
+                if (m_ErrorStream == null)
                 {
                     try
                     {
-                        string Path = "Error.txt";
+                        string path = "Error.txt";
                         if (string.IsNullOrEmpty(OldPath))
                         {
-                            Path = SystemInfo.ConvertToFullPath(Path);
+                            path = SystemInfo.ConvertToFullPath(path);
                         }
                         else
                         {
                             // OldPath is joined without a separator, so it must end with one:
                             // "C:\logs\" gives "C:\logs\Error.txt".
-                            Path = OldPath + Path;
+                            path = OldPath + path;
                         }
                         // Appends to any existing file and lets other processes read it while it
                         // stays open.
-                        FileStream fs = File.Open(Path, FileMode.Append, FileAccess.Write, FileShare.Read);
+                        FileStream fs = File.Open(path, FileMode.Append, FileAccess.Write, FileShare.Read);
                         Encoding fe = Encoding.GetEncoding(GetConsoleOutputCP());
                         // 8 * 32 gives a 256-character buffer.
-                        _m_Stream = new StreamWriter(fs, fe, (int)8 * 32);
+                        m_ErrorStream = new StreamWriter(fs, fe, 8 * 32);
                         // AutoFlush pushes each entry to disk as it is written, because the writer
                         // is cached for the process lifetime and never closed.
-                        _m_Stream.AutoFlush = true;
-                        GC.SuppressFinalize(_m_Stream);
+                        m_ErrorStream.AutoFlush = true;
+                        GC.SuppressFinalize(m_ErrorStream);
                     }
                     catch
                     {
                         // A failed open leaves the field null, so the next error retries the open;
                         // until one succeeds, entries go only to the normal log.
-                        _m_Stream = null;
+                        m_ErrorStream = null;
                     }
                 }
-                return _m_Stream;
+                return m_ErrorStream;
             }
         }
 
@@ -135,19 +135,19 @@ namespace log4net.Core
             Fatal(string.Format(provider, format, args));
         }
 
-        private void Writer(object message, Exception exception, string Level)
+        private void Writer(object message, Exception exception, string level)
         {
             lock (m_Lock)
             {
-                if (m_Stream != null)
+                if (ErrorStream != null)
                 {
-                    string exm = Level + "         " + DateTime.Now.ToString() + "         " + message?.ToString() + Environment.NewLine;
+                    string entry = level + "         " + DateTime.Now.ToString() + "         " + message?.ToString() + Environment.NewLine;
                     if (exception != null)
                     {
-                        exm += Logger.Repository.RendererMap.FindAndRender(exception) + Environment.NewLine;
+                        entry += Logger.Repository.RendererMap.FindAndRender(exception) + Environment.NewLine;
                     }
-                    exm += Environment.NewLine;
-                    m_Stream.Write(exm);
+                    entry += Environment.NewLine;
+                    ErrorStream.Write(entry);
                 }
             }
         }
