@@ -31,9 +31,9 @@ namespace log4net.Appender
 		{
             try
             {
-                PatternLayout _patternLayout = new PatternLayout(OrginaleFileName);
+                PatternLayout patternLayout = new PatternLayout(OrginaleFileName);
                 StringWriter writer = new StringWriter();
-                _patternLayout.Format(writer, loggingEvent);
+                patternLayout.Format(writer, loggingEvent);
                 string fileName = writer.ToString();
 
                 fileName = SystemInfo.ConvertToFullPath(fileName);
