@@ -32,7 +32,7 @@ namespace log4net.Filter
 		/// Determines if we can issue a log statement to the Event Log.
 		/// </summary>
 		/// <param name="loggingEvent">The logging event to check</param>
-		/// <returns>FilterDecision.ACCEPT if we can emit an event log message; FilterDecision.DENY if it was not requested and DenyNonRequest is set; otherwise FilterDecision.NEUTRAL</returns>
+		/// <returns>FilterDecision.Accept if we can emit an event log message; FilterDecision.Deny if it was not requested and DenyNonRequest is set; otherwise FilterDecision.Neutral</returns>
 		public override FilterDecision Decide(LoggingEvent loggingEvent)
 		{
 			// validate arguments
@@ -53,14 +53,14 @@ namespace log4net.Filter
 
 			if (bWriteToEventLog) 
 			{
-				// ACCEPT logs the event at once, without consulting filters later in the chain.
+				// Accept logs the event at once, without consulting filters later in the chain.
 				return FilterDecision.Accept;
 			}
 
 			// if DenyNonRequest is true and no write was requested, deny it.
 			if (m_denyNonRequest)
 			{
-				// DENY drops the event before any later filter sees it.
+				// Deny drops the event before any later filter sees it.
 				return FilterDecision.Deny;
 			}
 
